@@ -1,0 +1,622 @@
+using System;
+using System.Runtime.InteropServices;
+using System.ServiceModel;
+using KactusDiscovery;
+using Midas;
+namespace KNmHsupaBD
+{
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [Guid("4C4CB4FC-158B-4AE0-AED9-1D4F6FCD37C2")]
+    [ProgId("KNmHsupaBD.KNmHsupa")]
+    public class KNmHsupa : IAppServerApi, IAppServer, IDisposable
+    {
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        public KNmHsupa()
+        {
+
+        }
+        #region IAppServer Members
+        KNmHsupaBD.ServiceReference.IKNmHsupaWCF com = null;
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+
+        private string g_valueA;
+        private string g_valueB;
+
+        /// <summary>
+        /// Rebuilds the channel from the last Set_Appserver arguments and replays the last
+        /// ProgramLogin input, so the caller must have called both at least once before any retry
+        /// path runs. A return of 1 from login is treated as failure and surfaces its error text as
+        /// a COM error.
+        /// </summary>
+        private void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+            // ProgramLogin stores g_data_in again on this call, and it returns 0 rather than
+            // throwing on communication or timeout failures, so a second connection failure here
+            // is not reported; the retried call that follows meets it instead.
+            int intRetorna = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
+            if (intRetorna == 1)
+            {
+                throw new COMException(g_Txterror);
+            }
+        }
+
+        /// <summary>
+        /// Keeps both arguments so InicializaServer can rebuild the channel later. Each call
+        /// replaces com with a new channel and does not close the previous one.
+        /// </summary>
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            g_valueA = valueA;
+            g_valueB = valueB;
+            
+            com = new ServiceWrapper<KNmHsupaBD.ServiceReference.IKNmHsupaWCF>(valueA, valueB).Channel;
+        }
+
+        private void OnChannelFaulted(object sender, System.EventArgs e)
+        {
+
+        }
+
+        /// <summary>
+        /// On a communication or timeout failure this reconnects, logs in again and retries once; a
+        /// second failure inside the catch block is not wrapped and escapes as the raw WCF
+        /// exception.
+        /// </summary>
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                var Return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                // A null result is handed to COM as DBNull.Value rather than null, so the caller
+                // receives a variant it can test as Null.
+                if (Return == null)
+                    return DBNull.Value;
+                else
+                    return Return;
+
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                var Return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (Return == null)
+                    return DBNull.Value;
+                else
+                    return Return;
+            }
+            catch (System.TimeoutException)
+            {
+                InicializaServer();
+                var Return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (Return == null)
+                    return DBNull.Value;
+                else
+                    return Return;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+
+        }
+
+        /// <summary>
+        /// Same single retry after reconnecting as AS_ApplyUpdates. Params is always reset to an
+        /// empty string on success, so the caller never gets server-side parameter changes back
+        /// through it.
+        /// </summary>
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+
+            // DBNull cannot travel in the object[] the contract expects, so it becomes an empty
+            // string and is then wrapped as a one-element array below.
+            if (Params is DBNull)
+            {
+                Params = "";
+            }
+
+            object[] _Params;
+            // Any value that is not already an array, including the empty string set above, is
+            // sent as a single-element array, for example 5 becomes { 5 }.
+            if ((Params is object[]) & !(Params is DBNull))
+            {
+                _Params = (object[])Params;
+            }
+            else
+            {
+                _Params = new object[1];
+                _Params[0] = Params;
+            }
+
+            try
+            {
+
+                var Return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
+                Params = "";
+
+                return Return;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                var Return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
+                Params = "";
+
+                return Return;
+            }
+            catch (System.TimeoutException)
+            {
+                InicializaServer();
+                var Return = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref _Params, ref OwnerData);
+                Params = "";
+
+                return Return;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+
+        /// <summary>
+        /// A non-DBNull Data must be an object[]; anything else fails the cast before the try block
+        /// and reaches COM as an unwrapped InvalidCastException. Only a communication failure is
+        /// retried here; a timeout is reported with the inactivity message.
+        /// </summary>
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] _Data;
+            if (!(Data is DBNull))
+            {
+                _Data = (object[])Data;
+            }
+            else
+            {
+                _Data = new object[1];
+                _Data[0] = "";
+            }
+
+            try
+            {
+                return com.AS_DataRequest(ProviderName, _Data);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_DataRequest(ProviderName, _Data);
+            }
+            catch (System.TimeoutException ex)
+            {
+                // Timeouts on this and the following calls are reported as the exception type name
+                // joined directly to the inactivity message, with no separator.
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+
+                return com.AS_GetProviderNames();
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetProviderNames();
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+
+
+            try
+            {
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+
+        }
+
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+
+            try
+            {
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+
+        }
+
+
+        /// <summary>
+        /// Unlike the other AS_ calls, a communication failure here is reported instead of retried.
+        /// </summary>
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+
+        }
+
+
+        #endregion
+        /// <summary>
+        /// Saves the input before sending it so InicializaServer can replay the same login after a
+        /// reconnect. The input must be an object[] or the cast throws and is rethrown as a COM
+        /// error.
+        /// </summary>
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                g_data_in = p_data_in;
+                object[] _data_in = (object[])p_data_in;
+                object[] _data_out;
+                int intRetorna = com.ProgramLogin(_data_in, out _data_out, out p_txtError);
+                p_data_out = _data_out;
+                return intRetorna;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                // Connection and timeout failures return 0 with the exception text rather than
+                // throwing; only 1 is treated as a failed login by InicializaServer.
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (System.TimeoutException ex)
+            {
+                p_data_out = 0;
+                p_txtError = ex.Message;
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// DBNull input is sent as a one-element array holding an empty string; any other value
+        /// must already be an object[].
+        /// </summary>
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] arrPasoIN;
+            if (pDataIN is DBNull)
+            {
+                arrPasoIN = new object[1];
+                arrPasoIN[0] = "";
+            }
+            else
+            {
+                arrPasoIN = (object[])pDataIN;
+            }
+
+            try
+            {
+                object[] _result;
+                int intRetorna = com.Generic(arrPasoIN, out _result);
+                pDataOUT = _result;
+                return intRetorna;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// These calls never reconnect; communication and timeout failures become COM errors
+        /// carrying the inactivity message.
+        /// </summary>
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return com.BuscarFechaServidor();
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                com.ActualizarSalidas(pStCodProg);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                object[] arrPasoIN = (object[])pArrPrograma;
+                object[] _result;
+                com.BuscarPathProgramaArreglo(arrPasoIN, pStParams, pStTipUsua, pStCodUsua, out _result);
+                pDataOUT = _result;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] arrPasoIN = (object[])pDataIN;
+                int intRetorna = com.GenerarRMT(arrPasoIN);
+                return intRetorna;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] arrPasoIN = (object[])pDataIN;
+                com.AsignaEmpresa(arrPasoIN);
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (System.TimeoutException ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + Message);
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// Reconnects, logs in again and retries once on a communication or timeout failure. The
+        /// input is cast again in each catch block because the local from the try block is out of
+        /// scope there.
+        /// </summary>
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                object[] arrPasoIN = (object[])pDataIN;
+                object[] arrPasoOUT;
+                int intRetorna = com.EjecutarSQL(arrPasoIN, out arrPasoOUT, out pStError);
+                pDataOUT = arrPasoOUT;
+                return intRetorna;
+            }
+            catch (System.ServiceModel.FaultException ex)
+            {
+                throw new COMException(ex.Message);
+            }
+            catch (System.ServiceModel.CommunicationException)
+            {
+                InicializaServer();
+                object[] arrPasoIN = (object[])pDataIN;
+                object[] arrPasoOUT;
+                int intRetorna = com.EjecutarSQL(arrPasoIN, out arrPasoOUT, out pStError);
+                pDataOUT = arrPasoOUT;
+                return intRetorna;
+            }
+            catch (System.TimeoutException)
+            {
+                InicializaServer();
+                object[] arrPasoIN = (object[])pDataIN;
+                object[] arrPasoOUT;
+                int intRetorna = com.EjecutarSQL(arrPasoIN, out arrPasoOUT, out pStError);
+                pDataOUT = arrPasoOUT;
+                return intRetorna;
+            }
+            catch (Exception ex)
+            {
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
+            }
+        }
+
+
+
+        /// <summary>
+        /// A faulted channel must be aborted, because Close on a faulted WCF channel throws; any
+        /// other state is closed normally. Only the current channel is released.
+        /// </summary>
+        public void Dispose()
+        {
+            if (com != null)
+            {
+                // The proxy created by the channel factory also implements IClientChannel, which
+                // is what gives access to State, Abort and Close.
+                IClientChannel channel = (IClientChannel)com;
+                if (channel.State == CommunicationState.Faulted)
+                {
+                    channel.Abort();
+                }
+                else
+                {
+                    channel.Close();
+                }
+            }
+
+        }
+    }
+}
