@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
@@ -16,10 +21,54 @@ namespace KactusDiscovery
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + server + "/" + service));
             TiposConocidosBehavior.Aplicar(factory.Endpoint);
-            Channel = factory.CreateChannel();
+            Channel = (T)new CanalComunicacion(factory.CreateChannel(), factory.Endpoint.Binding.SendTimeout).GetTransparentProxy();
         }
 
         public T Channel { get; private set; }
+    }
+
+    /// <summary>
+    /// Hands each call on to the channel. Mono raises a lost connection as an IOException, or as a TimeoutException
+    /// before the call's time has run out; both are reported as the CommunicationException that WCF gives for it.
+    /// </summary>
+    internal class CanalComunicacion : RealProxy, IRemotingTypeInfo
+    {
+        private readonly object canal;
+        private readonly TimeSpan plazo;
+
+        public CanalComunicacion(object canal, TimeSpan plazo) : base(typeof(MarshalByRefObject))
+        {
+            this.canal = canal;
+            this.plazo = plazo;
+        }
+
+        public string TypeName { get; set; }
+
+        public bool CanCastTo(Type fromType, object o)
+        {
+            return fromType.IsInstanceOfType(canal);
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            IMethodCallMessage llamada = (IMethodCallMessage)msg;
+            object[] argumentos = llamada.Args;
+            DateTime inicio = DateTime.Now;
+            try
+            {
+                object retorno = llamada.MethodBase.Invoke(canal, argumentos);
+                return new ReturnMessage(retorno, argumentos, argumentos.Length, llamada.LogicalCallContext, llamada);
+            }
+            catch (TargetInvocationException ex)
+            {
+                Exception error = ex.InnerException;
+                if (error is IOException || (error is TimeoutException && DateTime.Now - inicio < plazo))
+                {
+                    error = new CommunicationException(error.Message, error);
+                }
+                return new ReturnMessage(error, llamada);
+            }
+        }
     }
 
     /// <summary>
