@@ -34,13 +34,13 @@ namespace Tests
             this.fixture = fixture;
         }
 
-        private static KNmHsupa Conectar(string usuario)
+        private static KNmHsupa Conectar()
         {
             KNmHsupa servidor = new KNmHsupa();
             servidor.Set_Appserver(ServidorFixture.Servidor, ServidorFixture.Servicio);
             object salida;
             string error;
-            Assert.Equal(0, servidor.ProgramLogin(new object[] { usuario, "clave" }, out salida, out error));
+            Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
             return servidor;
         }
 
@@ -62,7 +62,7 @@ namespace Tests
         [Fact]
         public void BuscarFechaServidor_da_la_fecha_del_servidor()
         {
-            using (KNmHsupa servidor = Conectar("ana"))
+            using (KNmHsupa servidor = Conectar())
             {
                 Assert.InRange(servidor.BuscarFechaServidor(), DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(5));
             }
@@ -71,7 +71,7 @@ namespace Tests
         [Fact]
         public void AS_ApplyUpdates_guarda_las_filas_que_AS_GetRecords_trae()
         {
-            using (KNmHsupa servidor = Conectar("ana"))
+            using (KNmHsupa servidor = Conectar())
             {
                 int errores, registros;
                 object owner = null;
@@ -94,7 +94,7 @@ namespace Tests
         [Fact]
         public void AS_GetProviderNames_y_AS_RowRequest_hallan_lo_aplicado()
         {
-            using (KNmHsupa servidor = Conectar("ana"))
+            using (KNmHsupa servidor = Conectar())
             {
                 int errores;
                 object owner = null;
@@ -108,7 +108,7 @@ namespace Tests
         [Fact]
         public void AsignaEmpresa_llega_a_Generic_AS_GetParams_y_AS_DataRequest()
         {
-            using (KNmHsupa servidor = Conectar("ana"))
+            using (KNmHsupa servidor = Conectar())
             {
                 servidor.AsignaEmpresa(new object[] { "01" });
                 object salida, owner = null;
@@ -122,7 +122,7 @@ namespace Tests
         [Fact]
         public void BuscarPathProgramaArreglo_GenerarRMT_y_EjecutarSQL_responden()
         {
-            using (KNmHsupa servidor = Conectar("ana"))
+            using (KNmHsupa servidor = Conectar())
             {
                 object salida;
                 string error;
@@ -138,7 +138,7 @@ namespace Tests
         [Fact]
         public void AS_Execute_y_ActualizarSalidas_se_ejecutan_y_una_falla_del_servidor_es_COMException()
         {
-            using (KNmHsupa servidor = Conectar("ana"))
+            using (KNmHsupa servidor = Conectar())
             {
                 object parametros = null, owner = null;
                 servidor.ActualizarSalidas("PRG01");
@@ -151,7 +151,7 @@ namespace Tests
         [Fact]
         public void Tras_reiniciar_el_servidor_reconecta_y_sin_servidor_da_el_mensaje_de_inactividad()
         {
-            using (KNmHsupa servidor = Conectar("luis"))
+            using (KNmHsupa servidor = Conectar())
             {
                 object salida, owner = null;
                 string error;
@@ -160,21 +160,21 @@ namespace Tests
                 {
                     COMException ex = Assert.Throws<COMException>(() => servidor.BuscarFechaServidor());
                     Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
-                    Assert.Equal(0, servidor.ProgramLogin(new object[] { "luis", "clave" }, out salida, out error));
+                    Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
                     Assert.NotEmpty(error);
                 }
                 finally
                 {
                     fixture.Host = ServidorAplicacion.Abrir(ServidorFixture.Servidor, ServidorFixture.Servicio);
                 }
-                Assert.Equal(new object[] { "luis", null, "Parametros", null }, servidor.AS_GetParams("Parametros", ref owner));
+                Assert.Equal(new object[] { "ana", null, "Parametros", null }, servidor.AS_GetParams("Parametros", ref owner));
             }
         }
 
         [Fact]
         public void Dispose_cierra_el_canal()
         {
-            KNmHsupa servidor = Conectar("ana");
+            KNmHsupa servidor = Conectar();
             servidor.Dispose();
             Assert.Throws<COMException>(() => servidor.BuscarFechaServidor());
         }
