@@ -62,9 +62,9 @@ namespace KNmHsupaBD
         }
 
         /// <summary>
-        /// On a communication or timeout failure this reconnects, logs in again and retries once; a
-        /// second failure inside the catch block is not wrapped and escapes as the raw WCF
-        /// exception.
+        /// On a communication failure this reconnects, logs in again and retries once; a second
+        /// failure inside the catch block is not wrapped and escapes as the raw WCF exception. A
+        /// timeout is not retried.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -92,14 +92,10 @@ namespace KNmHsupaBD
                 else
                     return Return;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                InicializaServer();
-                var Return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Return == null)
-                    return DBNull.Value;
-                else
-                    return Return;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -110,7 +106,7 @@ namespace KNmHsupaBD
         }
 
         /// <summary>
-        /// Same single retry after reconnecting as AS_ApplyUpdates. Params is always reset to an
+        /// Same single retry after reconnecting as AS_ApplyUpdates, on a timeout too. Params is always reset to an
         /// empty string on success, so the caller never gets server-side parameter changes back
         /// through it.
         /// </summary>
@@ -552,9 +548,9 @@ namespace KNmHsupaBD
         }
 
         /// <summary>
-        /// Reconnects, logs in again and retries once on a communication or timeout failure. The
-        /// input is cast again in each catch block because the local from the try block is out of
-        /// scope there.
+        /// Reconnects, logs in again and retries once on a communication failure, not on a timeout.
+        /// The input is cast again in the catch block because the local from the try block is out
+        /// of scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -579,14 +575,10 @@ namespace KNmHsupaBD
                 pDataOUT = arrPasoOUT;
                 return intRetorna;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                InicializaServer();
-                object[] arrPasoIN = (object[])pDataIN;
-                object[] arrPasoOUT;
-                int intRetorna = com.EjecutarSQL(arrPasoIN, out arrPasoOUT, out pStError);
-                pDataOUT = arrPasoOUT;
-                return intRetorna;
+                // The server may already have run the statement, so it is not run again.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -21,7 +21,7 @@ namespace KactusDiscovery
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
                 new EndpointAddress("net.tcp://" + server + "/" + service));
             TiposConocidosBehavior.Aplicar(factory.Endpoint);
-            Channel = (T)new CanalComunicacion(factory.CreateChannel(), factory.Endpoint.Binding.SendTimeout).GetTransparentProxy();
+            Channel = (T)new CanalComunicacion(factory.CreateChannel()).GetTransparentProxy();
         }
 
         public T Channel { get; private set; }
@@ -34,12 +34,10 @@ namespace KactusDiscovery
     internal class CanalComunicacion : RealProxy, IRemotingTypeInfo
     {
         private readonly object canal;
-        private readonly TimeSpan plazo;
 
-        public CanalComunicacion(object canal, TimeSpan plazo) : base(typeof(MarshalByRefObject))
+        public CanalComunicacion(object canal) : base(typeof(MarshalByRefObject))
         {
             this.canal = canal;
-            this.plazo = plazo;
         }
 
         public string TypeName { get; set; }
@@ -62,7 +60,7 @@ namespace KactusDiscovery
             catch (TargetInvocationException ex)
             {
                 Exception error = ex.InnerException;
-                if (error is IOException || (error is TimeoutException && DateTime.Now - inicio < plazo))
+                if (error is IOException || (error is TimeoutException && DateTime.Now - inicio < ((IContextChannel)canal).OperationTimeout))
                 {
                     error = new CommunicationException(error.Message, error);
                 }

@@ -1,6 +1,9 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using KNmHsupaBD;
 using Xunit;
@@ -42,6 +45,34 @@ namespace Tests
             string error;
             Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
             return servidor;
+        }
+
+        /// <summary>
+        /// Gives the call one second while the stand-in takes two to print what it receives, so that the call times
+        /// out after the server has it; the call must then fail and not be sent again.
+        /// </summary>
+        private static void AgotarTiempo(KNmHsupa servidor, Action llamada)
+        {
+            IContextChannel canal = (IContextChannel)typeof(KNmHsupa).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(servidor);
+            canal.OperationTimeout = TimeSpan.FromSeconds(1);
+            TextWriter consola = Console.Out;
+            Console.SetOut(new SalidaLenta());
+            try
+            {
+                Assert.Throws<COMException>(llamada);
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+        }
+
+        private class SalidaLenta : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                Thread.Sleep(2000);
+            }
         }
 
         [Fact]
@@ -88,6 +119,8 @@ namespace Tests
                 Assert.Equal(new object[] { new object[] { 1, "Ana" } }, servidor.AS_GetRecords("Registros", 1, out registros, 0, "", ref parametros, ref owner));
                 Assert.Equal(1, registros);
                 Assert.Equal("", parametros);
+
+                AgotarTiempo(servidor, () => servidor.AS_ApplyUpdates("Registros", delta, 0, out errores, ref owner));
             }
         }
 
@@ -132,6 +165,8 @@ namespace Tests
                 Assert.Equal(1, servidor.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
                 Assert.Equal(new object[] { "ana", null, "SELECT 1" }, salida);
                 Assert.Equal("", error);
+
+                AgotarTiempo(servidor, () => servidor.EjecutarSQL(new object[] { "INSERT INTO T VALUES (1)" }, out salida, out error));
             }
         }
 
