@@ -34,9 +34,9 @@ namespace KNmHsupaBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // ProgramLogin stores g_data_in again on this call, and it returns 0 rather than
-            // throwing on communication or timeout failures, so a second connection failure here
-            // is not reported; the retried call that follows meets it instead.
+            // ProgramLogin stores g_data_in again on this call, and it returns 1 with the error
+            // text on communication or timeout failures, so a second connection failure here is
+            // reported as well.
             int intRetorna = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (intRetorna == 1)
             {
@@ -46,13 +46,16 @@ namespace KNmHsupaBD
 
         /// <summary>
         /// Keeps both arguments so InicializaServer can rebuild the channel later. Each call
-        /// replaces com with a new channel and does not close the previous one.
+        /// replaces com with a new channel and aborts the previous one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<KNmHsupaBD.ServiceReference.IKNmHsupaWCF>(valueA, valueB).Channel;
         }
 
@@ -357,17 +360,17 @@ namespace KNmHsupaBD
             }
             catch (System.ServiceModel.CommunicationException ex)
             {
-                // Connection and timeout failures return 0 with the exception text rather than
-                // throwing; only 1 is treated as a failed login by InicializaServer.
+                // Connection and timeout failures return 1 with the exception text rather than
+                // throwing, as a failed login that InicializaServer reports.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

@@ -195,7 +195,7 @@ namespace Tests
                 {
                     COMException ex = Assert.Throws<COMException>(() => servidor.BuscarFechaServidor());
                     Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
-                    Assert.Equal(0, servidor.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
+                    Assert.Equal(1, servidor.ProgramLogin(new object[] { "ana", "clave" }, out salida, out error));
                     Assert.NotEmpty(error);
                 }
                 finally
