@@ -12,7 +12,7 @@ namespace KNmHsupaBD
     [GuidAttribute("A5B61CF9-5E1C-45DA-96CB-37ACB4637682")]
     public interface IAppServerApi
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -22,8 +22,8 @@ namespace KNmHsupaBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
 
         /// <summary>
         /// Rebuilds the channel from the last Set_Appserver arguments and replays the last
@@ -33,7 +33,7 @@ namespace KNmHsupaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             // ProgramLogin stores g_data_in again on this call, and it returns 1 with the error
             // text on communication or timeout failures, so a second connection failure here is
             // reported as well.
@@ -48,15 +48,15 @@ namespace KNmHsupaBD
         /// Keeps both arguments so InicializaServer can rebuild the channel later. Each call
         /// replaces com with a new channel and aborts the previous one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string servicio)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_servicio = servicio;
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<KNmHsupaBD.ServiceReference.IKNmHsupaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmHsupaBD.ServiceReference.IKNmHsupaWCF>(servidor, servicio).Channel;
         }
 
         private void OnChannelFaulted(object sender, System.EventArgs e)
