@@ -37,8 +37,7 @@ namespace KNmHsupaBD
             // ProgramLogin stores g_data_in again on this call, and it returns 1 with the error
             // text on communication or timeout failures, so a second connection failure here is
             // reported as well.
-            int intRetorna = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (intRetorna == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
                 throw new COMException(g_Txterror);
             }
@@ -348,9 +347,8 @@ namespace KNmHsupaBD
             try
             {
                 g_data_in = p_data_in;
-                object[] _data_in = (object[])p_data_in;
                 object[] _data_out;
-                int intRetorna = com.ProgramLogin(_data_in, out _data_out, out p_txtError);
+                int intRetorna = com.ProgramLogin((object[])p_data_in, out _data_out, out p_txtError);
                 p_data_out = _data_out;
                 return intRetorna;
             }
@@ -476,9 +474,8 @@ namespace KNmHsupaBD
         {
             try
             {
-                object[] arrPasoIN = (object[])pArrPrograma;
                 object[] _result;
-                com.BuscarPathProgramaArreglo(arrPasoIN, pStParams, pStTipUsua, pStCodUsua, out _result);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out _result);
                 pDataOUT = _result;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -503,9 +500,7 @@ namespace KNmHsupaBD
         {
             try
             {
-                object[] arrPasoIN = (object[])pDataIN;
-                int intRetorna = com.GenerarRMT(arrPasoIN);
-                return intRetorna;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -529,8 +524,7 @@ namespace KNmHsupaBD
         {
             try
             {
-                object[] arrPasoIN = (object[])pDataIN;
-                com.AsignaEmpresa(arrPasoIN);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -552,16 +546,13 @@ namespace KNmHsupaBD
 
         /// <summary>
         /// Reconnects, logs in again and retries once on a communication failure, not on a timeout.
-        /// The input is cast again in the catch block because the local from the try block is out
-        /// of scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try
             {
-                object[] arrPasoIN = (object[])pDataIN;
                 object[] arrPasoOUT;
-                int intRetorna = com.EjecutarSQL(arrPasoIN, out arrPasoOUT, out pStError);
+                int intRetorna = com.EjecutarSQL((object[])pDataIN, out arrPasoOUT, out pStError);
                 pDataOUT = arrPasoOUT;
                 return intRetorna;
             }
@@ -572,9 +563,8 @@ namespace KNmHsupaBD
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] arrPasoIN = (object[])pDataIN;
                 object[] arrPasoOUT;
-                int intRetorna = com.EjecutarSQL(arrPasoIN, out arrPasoOUT, out pStError);
+                int intRetorna = com.EjecutarSQL((object[])pDataIN, out arrPasoOUT, out pStError);
                 pDataOUT = arrPasoOUT;
                 return intRetorna;
             }
