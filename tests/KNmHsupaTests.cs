@@ -26,7 +26,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// One test a job of KNmHsupa, called as the desktop client calls it.
+    /// Tests of the calls of KNmHsupa, made as the desktop client makes them.
     /// </summary>
     public class KNmHsupaTests : IClassFixture<ServidorFixture>
     {
